@@ -41,7 +41,7 @@ public sealed record InsertTextRequest : IJsonOnDeserialized, IJsonOnSerializing
                 nameof(ExpectedDraftHash));
         }
 
-        if (Mode is InsertMode.Unspecified)
+        if (Mode is InsertMode.Unknown)
         {
             throw new ArgumentException("Insert mode must be explicit.", nameof(Mode));
         }

@@ -36,3 +36,10 @@ public sealed record ResponseEnvelope<TPayload>
     public TPayload? Payload { get; init; }
     public ProtocolError? Error { get; init; }
 }
+
+public sealed record ProtocolError
+{
+    public required string Code { get; init; }
+    public required string Message { get; init; }
+    public required bool Retryable { get; init; }
+}
