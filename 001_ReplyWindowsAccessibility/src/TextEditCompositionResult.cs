@@ -8,3 +8,16 @@ internal sealed record TextEditCompositionResult
     internal required TextEditCompositionState State { get; init; }
     internal string? ErrorCode { get; init; }
 }
+
+internal enum TextEditCompositionState
+{
+    Unknown,
+    Unsupported,
+    Inactive,
+    Active
+}
+
+internal interface ITextEditCompositionProbe
+{
+    TextEditCompositionResult Detect(IReadOnlyList<int> runtimeId);
+}

@@ -81,3 +81,134 @@ public sealed record UiaSensitiveText
         };
     }
 }
+
+/// <summary>
+/// Walks the control view from a window, depth first, within the budget's node and depth limits.
+/// Only plain observations leave the reader, never a UI Automation object.
+/// </summary>
+internal static class UiaTreeReader
+{
+    private const string NodeLimitReached = "uia-node-limit-reached";
+    private const string DepthLimitReached = "uia-depth-limit-reached";
+
+    internal static UiaTreeReadResult Read(
+        UIA3.AutomationElement root,
+        UiaProbeRequest request,
+        PhysicalScreenRect windowBounds,
+        DateTimeOffset observedAt)
+    {
+        UIA3.TreeWalker walker = UIA3.TreeWalker.ControlViewWalker;
+        List<UiaElementObservation> nodes = [];
+        SortedSet<string> limitations = new(StringComparer.Ordinal);
+
+        // Recursion depth is bounded by MaxDepth. Siblings are fetched one at a time, so a cut
+        // walk reads no more siblings than it records.
+        void Visit(UIA3.AutomationElement element, int depth, int? parentSequence)
+        {
+            int sequence = nodes.Count;
+            nodes.Add(Observe(element, sequence, depth, parentSequence, request));
+
+            for (var child = walker.GetFirstChild(element); child is not null; child = walker.GetNextSibling(child))
+            {
+                if (depth == request.Budget.MaxDepth)
+                {
+                    limitations.Add(DepthLimitReached);
+                    return;
+                }
+
+                if (nodes.Count >= request.Budget.MaxNodes)
+                {
+                    limitations.Add(NodeLimitReached);
+                    return;
+                }
+
+                Visit(child, depth + 1, sequence);
+            }
+        }
+
+        Visit(root, 0, null);
+
+        return new UiaTreeReadResult
+        {
+            Nodes = nodes,
+            // In depth-first order a descendant follows its ancestors, so the last node with
+            // keyboard focus is the innermost one.
+            FocusedElement = nodes.LastOrDefault(node => node.HasKeyboardFocus),
+            Limitations = [.. limitations]
+        };
+    }
+
+    /// <summary>
+    /// "ControlType.Edit" becomes "Edit", the form the composer text policy compares.
+    /// </summary>
+    internal static string ControlTypeName(UIA3.ControlType controlType)
+    {
+        return controlType.ProgrammaticName.Replace("ControlType.", string.Empty, StringComparison.Ordinal);
+    }
+
+    /// <summary>
+    /// UI Automation reports an element without bounds as an empty rectangle, which maps to null.
+    /// </summary>
+    internal static PhysicalScreenRect? ToScreenRect(System.Windows.Rect rect)
+    {
+        return rect.IsEmpty
+            ? null
+            : new PhysicalScreenRect
+            {
+                X = (int)Math.Round(rect.X),
+                Y = (int)Math.Round(rect.Y),
+                Width = (int)Math.Round(rect.Width),
+                Height = (int)Math.Round(rect.Height)
+            };
+    }
+
+    private static UiaElementObservation Observe(
+        UIA3.AutomationElement element,
+        int sequence,
+        int depth,
+        int? parentSequence,
+        UiaProbeRequest request)
+    {
+        UIA3.AutomationElement.AutomationElementInformation current = element.Current;
+        UiaSensitiveText Project(string text) =>
+            UiaSensitiveText.Project(text, request.IncludeText, request.Budget.MaxTextLength);
+
+        UiaSensitiveText? value = null;
+        var editable = false;
+        if (element.TryGetCurrentPattern(UIA3.ValuePattern.Pattern, out var valuePattern))
+        {
+            UIA3.ValuePattern.ValuePatternInformation valueCurrent = ((UIA3.ValuePattern)valuePattern).Current;
+            value = Project(valueCurrent.Value);
+            editable = !valueCurrent.IsReadOnly;
+        }
+
+        UiaSensitiveText? selectedText = null;
+        if (element.TryGetCurrentPattern(UIA3.TextPattern.Pattern, out var textPatternObject)
+            && textPatternObject is UIA3.TextPattern textPattern
+            && textPattern.SupportedTextSelection != UIA3.SupportedTextSelection.None)
+        {
+            selectedText = Project(string.Concat(textPattern.GetSelection().Select(range => range.GetText(-1))));
+        }
+
+        return new UiaElementObservation
+        {
+            Sequence = sequence,
+            Depth = depth,
+            ParentSequence = parentSequence,
+            AutomationId = current.AutomationId,
+            ControlType = ControlTypeName(current.ControlType),
+            ClassName = current.ClassName,
+            FrameworkId = current.FrameworkId,
+            Name = Project(current.Name),
+            Value = value,
+            SelectedText = selectedText,
+            Bounds = ToScreenRect(current.BoundingRectangle),
+            Patterns = element.GetSupportedPatterns().Select(UIA2.PatternName).ToArray(),
+            IsEnabled = current.IsEnabled,
+            IsOffscreen = current.IsOffscreen,
+            IsKeyboardFocusable = current.IsKeyboardFocusable,
+            HasKeyboardFocus = current.HasKeyboardFocus,
+            IsEditable = editable
+        };
+    }
+}

@@ -46,3 +46,21 @@ internal sealed record UiaActionTargetResult
     /// </summary>
     private bool PrintMembers(StringBuilder builder) => false;
 }
+
+internal enum UiaActionTargetStatus
+{
+    Qualified,
+    /// <summary>
+    /// A rejected result carries an ErrorCode and no Target.
+    /// </summary>
+    Rejected
+}
+
+internal enum UiaActionTargetProfile
+{
+    Standard,
+    /// <summary>
+    /// The Slack Store composer, whose draft UiaTextProviderNormalizationPolicy verifies.
+    /// </summary>
+    SlackComposer
+}

@@ -1,5 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using Microsoft.Win32.SafeHandles;
+using System.Runtime.InteropServices;
 using System.Runtime.Versioning;
 
 namespace Reply.Windows.Accessibility;
@@ -65,4 +66,47 @@ internal static class ProcessPackageIdentityReader
         var chars = buffer[length - 1] == '\0' ? length - 1U : length;
         return chars == 0 ? null : new string(buffer, 0, checked((int)chars));
     }
+}
+
+[SupportedOSPlatform("windows")]
+internal static class NativeMethods
+{
+    internal const uint PROCESS_QUERY_LIMITED_INFORMATION = 0x1000;
+    internal const uint GA_ROOT = 2;
+    internal const int GWL_EXSTYLE = -20;
+    internal const int WS_EX_TOOLWINDOW = 0x80;
+    internal const int WS_EX_APPWINDOW = 0x40000;
+
+    [DllImport("kernel32.dll")]
+    internal static extern SafeProcessHandle OpenProcess(uint desiredAccess, bool inheritHandle, int processId);
+
+    /// <summary>
+    /// Returns a Win32 error code rather than setting the last error.
+    /// </summary>
+    [DllImport("kernel32.dll", CharSet = CharSet.Unicode)]
+    internal static extern int GetPackageFamilyName(
+        SafeProcessHandle process,
+        ref uint packageFamilyNameLength,
+        [Out] char[]? packageFamilyName);
+
+    [DllImport("user32.dll")]
+    internal static extern nint GetForegroundWindow();
+
+    [DllImport("user32.dll")]
+    internal static extern nint GetAncestor(nint window, uint flags);
+
+    [DllImport("user32.dll")]
+    internal static extern bool IsWindowVisible(nint window);
+
+    [DllImport("user32.dll", EntryPoint = "GetWindowLongW")]
+    internal static extern int GetWindowLong(nint window, int index);
+
+    [DllImport("user32.dll", EntryPoint = "GetWindowTextLengthW")]
+    internal static extern int GetWindowTextLength(nint window);
+
+    [DllImport("user32.dll", EntryPoint = "GetWindowTextW", CharSet = CharSet.Unicode)]
+    internal static extern int GetWindowText(nint window, [Out] char[] text, int maxCount);
+
+    [DllImport("user32.dll", EntryPoint = "GetClassNameW", CharSet = CharSet.Unicode)]
+    internal static extern int GetClassName(nint window, [Out] char[] className, int maxCount);
 }

@@ -1,5 +1,3 @@
-using Reply.Windows.Contracts.Readiness;
-
 namespace Reply.Windows.Accessibility;
 
 /// <summary>
