@@ -101,8 +101,8 @@ internal static class UiaTreeReader
         List<UiaElementObservation> nodes = [];
         SortedSet<string> limitations = new(StringComparer.Ordinal);
 
-        // Recursion depth is bounded by MaxDepth. Siblings are fetched one at a time, so a cut
-        // walk reads no more siblings than it records.
+        // Recursion depth is bounded by MaxDepth. Siblings are fetched one at a time, so a walk
+        // that a limit cuts stops fetching elements there.
         void Visit(UIA3.AutomationElement element, int depth, int? parentSequence)
         {
             int sequence = nodes.Count;
