@@ -58,10 +58,10 @@ public sealed record InsertTextRequest : IJsonOnDeserialized, IJsonOnSerializing
     private static bool IsSha256Fingerprint(string value)
     {
         // The accepted form is this prefix plus 64 lowercase hex digits, 71 characters in all.
-        // Uppercase digits or a missing prefix fail.
+        // Uppercase digits, a missing prefix or a null read from JSON fail.
         const string prefix = "sha256:";
 
-        if (!value.StartsWith(prefix, StringComparison.Ordinal) || value.Length != prefix.Length + 64)
+        if (value is null || !value.StartsWith(prefix, StringComparison.Ordinal) || value.Length != prefix.Length + 64)
         {
             return false;
         }

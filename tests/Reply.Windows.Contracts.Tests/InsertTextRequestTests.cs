@@ -40,5 +40,8 @@ public sealed class InsertTextRequestTests
 
         var unsetMode = JsonSerializer.Serialize(valid).Replace("\"Mode\":3", "\"Mode\":0");
         Assert.Throws<ArgumentException>(() => JsonSerializer.Deserialize<InsertTextRequest>(unsetMode));
+
+        var nullHash = JsonSerializer.Serialize(valid).Replace($"\"{valid.ExpectedDraftHash}\"", "null");
+        Assert.Throws<ArgumentException>(() => JsonSerializer.Deserialize<InsertTextRequest>(nullHash));
     }
 }
