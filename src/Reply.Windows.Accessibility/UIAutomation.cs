@@ -1,7 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using Reply.Windows.Contracts;
-using UIA3 = System.Windows.Automation;
-using UIA2 = System.Windows.Automation.Automation;
+using UIA = System.Windows.Automation;
 
 namespace Reply.Windows.Accessibility;
 
@@ -92,18 +91,18 @@ internal static class UiaTreeReader
     private const string DepthLimitReached = "uia-depth-limit-reached";
 
     internal static UiaTreeReadResult Read(
-        UIA3.AutomationElement root,
+        UIA.AutomationElement root,
         UiaProbeRequest request,
         PhysicalScreenRect windowBounds,
         DateTimeOffset observedAt)
     {
-        UIA3.TreeWalker walker = UIA3.TreeWalker.ControlViewWalker;
+        UIA.TreeWalker walker = UIA.TreeWalker.ControlViewWalker;
         List<UiaElementObservation> nodes = [];
         SortedSet<string> limitations = new(StringComparer.Ordinal);
 
         // Recursion depth is bounded by MaxDepth. Siblings are fetched one at a time, so a walk
         // that a limit cuts stops fetching elements there.
-        void Visit(UIA3.AutomationElement element, int depth, int? parentSequence)
+        void Visit(UIA.AutomationElement element, int depth, int? parentSequence)
         {
             int sequence = nodes.Count;
             nodes.Add(Observe(element, sequence, depth, parentSequence, request));
@@ -141,7 +140,7 @@ internal static class UiaTreeReader
     /// <summary>
     /// "ControlType.Edit" becomes "Edit", the form the composer text policy compares.
     /// </summary>
-    internal static string ControlTypeName(UIA3.ControlType controlType)
+    internal static string ControlTypeName(UIA.ControlType controlType)
     {
         return controlType.ProgrammaticName.Replace("ControlType.", string.Empty, StringComparison.Ordinal);
     }
@@ -163,29 +162,29 @@ internal static class UiaTreeReader
     }
 
     private static UiaElementObservation Observe(
-        UIA3.AutomationElement element,
+        UIA.AutomationElement element,
         int sequence,
         int depth,
         int? parentSequence,
         UiaProbeRequest request)
     {
-        UIA3.AutomationElement.AutomationElementInformation current = element.Current;
+        UIA.AutomationElement.AutomationElementInformation current = element.Current;
         UiaSensitiveText Project(string text) =>
             UiaSensitiveText.Project(text, request.IncludeText, request.Budget.MaxTextLength);
 
         UiaSensitiveText? value = null;
         var editable = false;
-        if (element.TryGetCurrentPattern(UIA3.ValuePattern.Pattern, out var valuePattern))
+        if (element.TryGetCurrentPattern(UIA.ValuePattern.Pattern, out var valuePattern))
         {
-            UIA3.ValuePattern.ValuePatternInformation valueCurrent = ((UIA3.ValuePattern)valuePattern).Current;
+            UIA.ValuePattern.ValuePatternInformation valueCurrent = ((UIA.ValuePattern)valuePattern).Current;
             value = Project(valueCurrent.Value);
             editable = !valueCurrent.IsReadOnly;
         }
 
         UiaSensitiveText? selectedText = null;
-        if (element.TryGetCurrentPattern(UIA3.TextPattern.Pattern, out var textPatternObject)
-            && textPatternObject is UIA3.TextPattern textPattern
-            && textPattern.SupportedTextSelection != UIA3.SupportedTextSelection.None)
+        if (element.TryGetCurrentPattern(UIA.TextPattern.Pattern, out var textPatternObject)
+            && textPatternObject is UIA.TextPattern textPattern
+            && textPattern.SupportedTextSelection != UIA.SupportedTextSelection.None)
         {
             selectedText = Project(string.Concat(textPattern.GetSelection().Select(range => range.GetText(-1))));
         }
@@ -203,7 +202,7 @@ internal static class UiaTreeReader
             Value = value,
             SelectedText = selectedText,
             Bounds = ToScreenRect(current.BoundingRectangle),
-            Patterns = element.GetSupportedPatterns().Select(UIA2.PatternName).ToArray(),
+            Patterns = element.GetSupportedPatterns().Select(UIA.Automation.PatternName).ToArray(),
             IsEnabled = current.IsEnabled,
             IsOffscreen = current.IsOffscreen,
             IsKeyboardFocusable = current.IsKeyboardFocusable,
