@@ -13,12 +13,12 @@ public sealed record FocusSnapshot
         {
             // Only contract version 1 is accepted. Any other value throws at init time, so a
             // payload with a different version fails to deserialize.
-            if (value != 1)
+            if (value != ContractVersions.V1)
             {
                 throw new ArgumentOutOfRangeException(
                     nameof(value),
                     value,
-                    $"Only FocusSnapshot contract version {1} is supported.");
+                    $"Only FocusSnapshot contract version {ContractVersions.V1} is supported.");
             }
 
             version = value;

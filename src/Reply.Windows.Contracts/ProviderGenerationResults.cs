@@ -16,7 +16,7 @@ public sealed record BilingualBrief
         // including a copy made with a with-expression, reports version 1.
         init
         {
-            if (value != 1)
+            if (value != ContractVersions.V1)
             {
                 throw new ArgumentOutOfRangeException(nameof(value), value, "Only BilingualBrief schema version 1 is supported.");
             }
@@ -55,7 +55,7 @@ public sealed record DraftCandidates
         // both.
         init
         {
-            if (value != 1)
+            if (value != ContractVersions.V1)
             {
                 throw new ArgumentOutOfRangeException(nameof(value), value, "Only DraftCandidates schema version 1 is supported.");
             }
