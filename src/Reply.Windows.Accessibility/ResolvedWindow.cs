@@ -1,4 +1,3 @@
-using System.Diagnostics.CodeAnalysis;
 using Reply.Windows.Contracts;
 using UIA = System.Windows.Automation;
 
@@ -6,27 +5,6 @@ namespace Reply.Windows.Accessibility;
 
 internal sealed record ResolvedWindow
 {
-    /// <summary>
-    /// Declared because the copy constructor would otherwise remove the implicit parameterless one.
-    /// </summary>
-    public ResolvedWindow()
-    {
-    }
-
-    /// <summary>
-    /// Used by with-expressions; the attribute tells the compiler every required member is set
-    /// here.
-    /// </summary>
-    [SetsRequiredMembers]
-    private ResolvedWindow(ResolvedWindow original)
-    {
-        Candidate = original.Candidate;
-        Root = original.Root;
-        Bounds = original.Bounds;
-        ProcessStartedAt = original.ProcessStartedAt;
-        IsForeground = original.IsForeground;
-    }
-
     internal required WindowCandidate Candidate { get; init; }
 
     internal required UIA.AutomationElement Root { get; init; }
