@@ -383,10 +383,9 @@ internal sealed class UiaTextEditCompositionProbe : ITextEditCompositionProbe
             // both. A missing interface (E_NOINTERFACE) surfaces through ThrowExceptionForHR as
             // InvalidCastException and is reported as text-edit-invalid-cast-active-composition.
             patternUnknown = Marshal.GetIUnknownForObject(patternObject);
-            Guid textEditPatternInterface = TextEditPatternInterfaceId;
             Marshal.ThrowExceptionForHR(Marshal.QueryInterface(
                 patternUnknown,
-                in textEditPatternInterface,
+                in TextEditPatternInterfaceId,
                 out textEditPattern));
 
             // No managed interface is declared for the text edit pattern, so the method is called
